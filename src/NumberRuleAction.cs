@@ -27,17 +27,16 @@ namespace VALRELIO.Runtime.Rule
             object value = RuleHelper.GetEntityPropertyValue(entityObject, this.PropertyName);
             if (value != null)
             {
-                // An empty limit whose bound is LessThanOrEqualTo becomes "0", so the Convert
-                // calls below do not fail on it. The change is written back to the property and so
-                // lasts for later runs.
-                if (this.UpperBound == BoundType.LessThanOrEqualTo && string.IsNullOrEmpty(this.Upper))
+                // An empty limit of an Unbound side becomes "0", so the Convert calls below do not
+                // fail on it. The change is written back to the property and so lasts for later
+                // runs.
+                if (this.UpperBound == BoundType.Unbound && string.IsNullOrEmpty(this.Upper))
                 {
                     this.Upper = "0";
                 }
 
-                // The lower limit is checked against LessThanOrEqualTo as well, the same bound
-                // value used for the upper limit.
-                if (this.LowerBound == BoundType.LessThanOrEqualTo && string.IsNullOrEmpty(this.Lower))
+                // The same holds for the lower limit.
+                if (this.LowerBound == BoundType.Unbound && string.IsNullOrEmpty(this.Lower))
                 {
                     this.Lower = "0";
                 }

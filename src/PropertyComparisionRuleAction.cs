@@ -66,22 +66,22 @@ namespace VALRELIO.Runtime.Rule
 
                             switch (this._metadataRuleInfo.ComparisonOperator)
                             {
-                                case ComparisonType.Equal:
+                                case ComparisonType.EQ:
                                     result = propertyAliasName + "=" + comparePropertyAliasName;
                                     break;
-                                case ComparisonType.NotEqual:
+                                case ComparisonType.NotEq:
                                     result = propertyAliasName + "!=" + comparePropertyAliasName;
                                     break;
-                                case ComparisonType.GreaterThan:
+                                case ComparisonType.Greater:
                                     result = propertyAliasName + ">" + comparePropertyAliasName;
                                     break;
-                                case ComparisonType.GreaterThanOrEqual:
+                                case ComparisonType.GreatOrEq:
                                     result = propertyAliasName + ">=" + comparePropertyAliasName;
                                     break;
-                                case ComparisonType.LessThanOrEqual:
+                                case ComparisonType.LessOrEq:
                                     result = propertyAliasName + "<=" + comparePropertyAliasName;
                                     break;
-                                case ComparisonType.LessThan:
+                                case ComparisonType.Less:
                                     result = propertyAliasName + "<" + comparePropertyAliasName;
                                     break;
                             }

@@ -31,11 +31,11 @@ namespace VALRELIO.Runtime.Rule
         /// <returns></returns>
         public static ValidationMessage GetValidationMessageFromResource(string resouceId, params object[] args)
         {
-            // Builds a single-entry message from the rule assembly's "Validation" resources; the
-            // entry is keyed by whatever Culture the resource context holds, since none is set
-            // here.
+            // Builds a single-entry message from the rule assembly's "Validation" resources,
+            // keyed by the request culture that SetValidationResult reads it back by.
             ValidationMessage message = new ValidationMessage();
             ResourceContext resouceContext = new ResourceContext();
+            resouceContext.Culture = GetCurrentRequestCulture();
             resouceContext.Assembly = "VALRELIO.Runtime.Rule";
             resouceContext.ResouceName = "Validation";
             resouceContext.ResouceId = resouceId;

@@ -9,8 +9,6 @@ using VALRELIO.Runtime.Metadata.Model;
 using System.Text;
 using VALRELIO.Runtime.EntityService.Conditions;
 using System.Data;
-using VALRELIO.Runtime.EntityService.SchemaTable;
-using VALRELIO.Runtime.EntityService.Schema;
 using VALRELIO.Runtime.EntityService.Data;
 using VALRELIO.Runtime.EntityService.Data.DataContext;
 using VALRELIO.Runtime.Metadata.Model.Type;
