@@ -79,9 +79,9 @@ namespace VALRELIO.Runtime.Rule
                         var total = SumPropertyValue(childrenEntity, childrenEntityPropertyName);
                         if (total != null)
                         {
-                            // The divisor counts every child, including those whose value is null.
-                            // Three children with values 4, null and 8 give 12 / 3 = 4, not 6.
-                            result = Avg(total, childrenEntity.Count());
+                            // The divisor counts only the children that hold a value, as the sum
+                            // does: three children with values 4, null and 8 give 12 / 2 = 6.
+                            result = Avg(total, childrenEntity.Count(item => !item.IsNull(childrenEntityPropertyName)));
                         }
                         break;
                     case AggregationType.Max:

@@ -360,10 +360,10 @@ namespace VALRELIO.Runtime.Rule
             {
                 if (upperBound != BoundType.Unbound && lowerBond != BoundType.Unbound)
                 {
-                    // Equal upper and lower limits with both bounds Close, or with any combination
-                    // other than UnEq on either side, fail at once; e.g. upper 5 Close, lower 5
-                    // Close rejects every value, including 5 itself.
-                    if (uppper.ToString() == lower.ToString() && upperBound != BoundType.UnEq && lowerBond != BoundType.UnEq)
+                    // Equal upper and lower limits where either bound is UnEq hold no value and fail
+                    // at once; e.g. upper 5 UnEq, lower 5 Close rejects every value, while both
+                    // Close accept 5 itself.
+                    if (uppper.ToString() == lower.ToString() && (upperBound == BoundType.UnEq || lowerBond == BoundType.UnEq))
                     {
                         return false;
                     }
