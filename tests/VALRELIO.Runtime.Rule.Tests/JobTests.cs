@@ -38,11 +38,11 @@ namespace VALRELIO.Runtime.Rule.Tests
         }
 
         [Theory]
-        [InlineData(StringOperator.StartWithOp, "SO-", "PO-1", "SO-1")]
-        [InlineData(StringOperator.EndWithOp, "-X", "1-Y", "1-X")]
+        [InlineData(StringOperator.StartWithOp, "SO", "PSO", "SO1")]
+        [InlineData(StringOperator.EndWithOp, "X", "X1", "1X")]
         [InlineData(StringOperator.ContainOp, "-", "A1", "A-1")]
-        [InlineData(StringOperator.EqOp, "A1", "A2", "A1")]
-        [InlineData(StringOperator.NotEqOp, "A1", "A1", "A2")]
+        [InlineData(StringOperator.EqOp, "A1", "A12", "A1")]
+        [InlineData(StringOperator.NotEqOp, "A1", "A1", "A12")]
         public void StringComparesWithEachOperator(StringOperator op, string value, string failing, string passing)
         {
             StringRuleInfo rule = new StringRuleInfo { Operator = op, Value = value };
