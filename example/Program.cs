@@ -39,7 +39,7 @@ namespace VALRELIO.Runtime.Rule.Example
             line.AddProperty(new PersistentPropertyInfo("Amount", typeof(decimal), "Amount"));
             MetadataEngineFactory.Engine.Register(line);
 
-            CustomRuleInfo maximumLines = new CustomRuleInfo { Name = "MaximumLines", TypeName = "VALRELIO.Runtime.Rule.Example.MaximumLinesRuleAction,VALRELIO.Runtime.Rule.Example" };
+            CustomRuleInfo maximumLines = new CustomRuleInfo { Name = "MaximumLines", TypeName = "VALRELIO.Runtime.Rule.Example.MaximumLinesRuleAction, VALRELIO.Runtime.Rule.Example" };
             maximumLines.Arguments.Add(new KeyValuePair<string, string>("Maximum", "2"));
             maximumLines.Prompt.SetValue(CultureInfo.CurrentCulture, "An order holds at most 2 lines.");
             UniqueRuleInfo uniqueNumber = new UniqueRuleInfo { Name = "UniqueNumber" };

@@ -83,7 +83,7 @@ namespace VALRELIO.Runtime.EntityService.Conditions
         /// <summary>
         /// The text in which the store keeps a date.
         /// </summary>
-        public const string DATEFORMAT = "yyyy-MM-dd HH:mm:ss.FFFFFFF";
+        private const string DATEFORMAT = "yyyy-MM-dd HH:mm:ss.FFFFFFF";
 
         /// <summary>
         /// The SQL literal of a value: NULL, a number in the invariant culture, or a quoted text

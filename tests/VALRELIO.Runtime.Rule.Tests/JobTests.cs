@@ -123,7 +123,7 @@ namespace VALRELIO.Runtime.Rule.Tests
         [Fact]
         public void CustomRuleLoadsTheTypeWithItsArguments()
         {
-            CustomRuleInfo rule = new CustomRuleInfo { Name = "MinimumAge", TypeName = "VALRELIO.Runtime.Rule.Tests.MinimumRuleAction,VALRELIO.Runtime.Rule.Tests" };
+            CustomRuleInfo rule = new CustomRuleInfo { Name = "MinimumAge", TypeName = "VALRELIO.Runtime.Rule.Tests.MinimumRuleAction, VALRELIO.Runtime.Rule.Tests" };
             rule.Arguments.Add(new KeyValuePair<string, string>("Minimum", "18"));
             rule.Prompt.SetValue(English, "Too young.");
             PersistentEntityInfo customer = Register("Customer", Property("Age", typeof(int), "Age", rule));
