@@ -128,10 +128,8 @@ namespace VALRELIO.Runtime.Rule
                 object objValue = GetPropertyValue(obj, propertys[0]);
                 if (objValue != null)
                 {
-                    // Replace removes every "A." occurrence, not just the leading one, so a path
-                    // like "A.X.A.Y" becomes "XY"-style remainders; segment names that repeat can
-                    // change the path.
-                    SetEntityPropertyValue(objValue, propertyName.Replace(propertys[0] + ".", ""), propertyValue);
+                    // Only the leading "A." is cut off, so "A.X.A.Y" goes on with "X.A.Y".
+                    SetEntityPropertyValue(objValue, propertyName.Substring(propertys[0].Length + 1), propertyValue);
                 }
             }
             else
@@ -195,7 +193,7 @@ namespace VALRELIO.Runtime.Rule
                 va = GetEntityPropertyValue(obj, propertys[0]);
                 if (va != null)
                 {
-                    va = GetEntityPropertyValue(va, propertyName.Replace(propertys[0] + ".", ""));
+                    va = GetEntityPropertyValue(va, propertyName.Substring(propertys[0].Length + 1));
                 }
             }
             else
@@ -250,10 +248,9 @@ namespace VALRELIO.Runtime.Rule
         /// <returns></returns>
         public static bool StringCompareValue(RuleContext context, object value, object compareValue, ComparisonType comparisonOperation)
         {
-            // Only exact 1 and -1 are tested below, but string.Compare guarantees only the sign,
-            // so ordering operators depend on it returning unit values; a null value or
-            // compareValue throws on ToString.
-            int result = string.Compare(value.ToString(), compareValue.ToString());
+            // string.Compare guarantees only the sign, so it is taken as exactly 1, 0 or -1; a
+            // null value or compareValue throws on ToString.
+            int result = Math.Sign(string.Compare(value.ToString(), compareValue.ToString()));
             bool isValid = false;
             if (comparisonOperation == ComparisonType.EQ && result == 0)
             {
@@ -709,16 +706,16 @@ namespace VALRELIO.Runtime.Rule
         public int CompareTo(object compareValue)
         {
             // A null wrapped value throws here; compareValue is converted to the wrapped value's
-            // type, so a double compared against an int limit is truncated, e.g. 5.7 against int 5
-            // counts as equal.
+            // type, except that an int or long is compared as a decimal, so int 5 against 5.4 is
+            // less, not equal.
             Type dataType = _intputValue.GetType();
             if (dataType == typeof(int))
             {
-                if (Convert.ToInt32(_intputValue) == Convert.ToInt32(compareValue))
+                if (Convert.ToInt32(_intputValue) == Convert.ToDecimal(compareValue))
                 {
                     return 0;
                 }
-                if (Convert.ToInt32(_intputValue) > Convert.ToInt32(compareValue))
+                if (Convert.ToInt32(_intputValue) > Convert.ToDecimal(compareValue))
                 {
                     return 1;
                 }
@@ -727,11 +724,11 @@ namespace VALRELIO.Runtime.Rule
 
             if (dataType == typeof(long))
             {
-                if (Convert.ToInt64(_intputValue) == Convert.ToInt64(compareValue))
+                if (Convert.ToInt64(_intputValue) == Convert.ToDecimal(compareValue))
                 {
                     return 0;
                 }
-                if (Convert.ToInt64(_intputValue) > Convert.ToInt64(compareValue))
+                if (Convert.ToInt64(_intputValue) > Convert.ToDecimal(compareValue))
                 {
                     return 1;
                 }

@@ -107,6 +107,11 @@ namespace VALRELIO.Runtime.Rule.Tests
 
             Assert.Empty(Run(new AggregationRuleAction(rule), entity));
             Assert.Equal(12.5m, entity["Total"]);
+
+            AggregationRuleInfo backOrderRule = new AggregationRuleInfo { LinkPropertyName = "Order.BackOrder.Lines", AggregationType = AggregationType.Sum, AggregationPropertyName = "Amount" };
+            VALRELIOEntity invoice = Entity(Register("Invoice", Property("Total", typeof(decimal), "Total", backOrderRule)), "Order", Entity(order, "BackOrder", entity));
+            Run(new AggregationRuleAction(backOrderRule), invoice);
+            Assert.Equal(12.5m, invoice["Total"]);
         }
 
         [Fact]

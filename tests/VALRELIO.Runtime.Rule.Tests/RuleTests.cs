@@ -28,7 +28,8 @@ namespace VALRELIO.Runtime.Rule.Tests
         [InlineData("3", BoundType.Close, "", BoundType.Unbound, true, 3, "Quantity must satisfy Quantity<3.")]
         [InlineData("5", BoundType.Close, "5", BoundType.Close, false, 5, null)]
         [InlineData("5", BoundType.Close, "5", BoundType.UnEq, false, 5, "Quantity must satisfy 5=<Quantity<5.")]
-        public void NumberRangeChecksEachBound(string lower, BoundType lowerBound, string upper, BoundType upperBound, bool isNegated, int value, string message)
+        [InlineData("1", BoundType.Close, "5", BoundType.Close, false, 5.4, "Quantity must satisfy 1=<Quantity<=5.")]
+        public void NumberRangeChecksEachBound(string lower, BoundType lowerBound, string upper, BoundType upperBound, bool isNegated, object value, string message)
         {
             NumberRangeRuleInfo rule = new NumberRangeRuleInfo { NumberType = NumberType.Int, Lower = lower, LowerBound = lowerBound, Upper = upper, UpperBound = upperBound, IsNegated = isNegated };
             PersistentEntityInfo line = Register("OrderLine", Property("Quantity", typeof(int), "Quantity", rule));
