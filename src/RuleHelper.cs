@@ -18,12 +18,12 @@ using System.Linq.Expressions;
 namespace VALRELIO.Runtime.Rule
 {
 
-    /**//// <summary>
+    /// <summary>
     /// 规则辅助类.
     /// </summary>
     class RuleHelper
     {
-        /**//// <summary>
+        /// <summary>
         /// 获取国际化信息提示.
         /// </summary>
         /// <param name="resouceId"></param>
@@ -61,7 +61,7 @@ namespace VALRELIO.Runtime.Rule
             return culture;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 获取属性的对应的显示名称.
         /// </summary>
         /// <param name="entity"></param>
@@ -85,7 +85,7 @@ namespace VALRELIO.Runtime.Rule
             return propertyName;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 根据元数据对象MultilingualField转换为ValidationMessage对象.
         /// </summary>
         /// <param name="multilingualField"></param>
@@ -106,7 +106,7 @@ namespace VALRELIO.Runtime.Rule
             return message;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 给实体对象的属性赋值.
         /// </summary>
         /// <param name="obj"></param>
@@ -138,7 +138,7 @@ namespace VALRELIO.Runtime.Rule
             }
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 给实体对象的属性赋值.
         /// </summary>
         /// <param name="obj"></param>
@@ -171,7 +171,7 @@ namespace VALRELIO.Runtime.Rule
             }
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 获取实体对象属性的值
         /// </summary>
         /// <param name="obj"></param>
@@ -203,7 +203,7 @@ namespace VALRELIO.Runtime.Rule
             return va;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 获取实体对象属性的值
         /// </summary>
         /// <param name="obj"></param>
@@ -238,7 +238,7 @@ namespace VALRELIO.Runtime.Rule
             return va;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// String或char比较大小.
         /// </summary>
         /// <param name="context"></param>
@@ -279,7 +279,7 @@ namespace VALRELIO.Runtime.Rule
             return isValid;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 数字类型比较大小.
         /// </summary>
         /// <param name="context"></param>
@@ -337,7 +337,7 @@ namespace VALRELIO.Runtime.Rule
             return isValid;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 数字类型比较大小.
         /// </summary>
         /// <param name="context"></param>
@@ -391,7 +391,7 @@ namespace VALRELIO.Runtime.Rule
             return false;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 设置验证结果.
         /// </summary>
         /// <param name="validationResult"></param>
@@ -422,7 +422,7 @@ namespace VALRELIO.Runtime.Rule
             validationResult.AddValidationResult(new ValidationResult(message, eventName, ruleName, propertyName));
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 比较最小数据的值
         /// </summary>
         /// <param name="lowerValue"></param>
@@ -460,7 +460,7 @@ namespace VALRELIO.Runtime.Rule
             return minIsValid;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 比较最大数据的值
         /// </summary>
         /// <param name="upperValue"></param>
@@ -498,7 +498,7 @@ namespace VALRELIO.Runtime.Rule
             return maxIsValid;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 去除属性数组中迭代器属性.
         /// </summary>
         /// <param name="listPropertyName"></param>
@@ -517,7 +517,7 @@ namespace VALRELIO.Runtime.Rule
             }
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 去除数组元素中属性数组中迭代器属性.
         /// </summary>
         /// <param name="arrayItem"></param>
@@ -532,7 +532,7 @@ namespace VALRELIO.Runtime.Rule
             return arrayItem;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 获取资源项的值.
         /// </summary>
         /// <param name="resouceID"></param>
@@ -544,7 +544,7 @@ namespace VALRELIO.Runtime.Rule
             return VALRELIO.Runtime.Resources.ResourceBundleManager.GetString(resouceContext);
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 格式化验证信息.
         /// </summary>
         /// <returns></returns>
@@ -641,7 +641,7 @@ namespace VALRELIO.Runtime.Rule
             return message;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 根据值类型转换为相应的字符串
         /// </summary>
         /// <param name="obj"></param>
@@ -664,7 +664,7 @@ namespace VALRELIO.Runtime.Rule
             }
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 如果实体已经保存到数据库.
         /// </summary>
         /// <param name="entityObject"></param>

@@ -8,7 +8,7 @@ using VALRELIO.Runtime.Metadata.Model;
 
 namespace VALRELIO.Runtime.Rule
 {
-    /**//// <summary>
+    /// <summary>
     /// 字符串规则动作执行.
     /// </summary>
     [RuleActionAttribute("VALRELIO.Runtime.Metadata.Model.Entity.Rules.StringRuleInfo")]

@@ -15,7 +15,7 @@ using VALRELIO.Runtime.Metadata.Model.Type;
 
 namespace VALRELIO.Runtime.Rule
 {
-    /**//// <summary>
+    /// <summary>
     /// 唯一规则动作.
     /// </summary>
     [RuleActionAttribute("VALRELIO.Runtime.Metadata.Model.Entity.Rules.UniqueRuleInfo")]
@@ -27,7 +27,7 @@ namespace VALRELIO.Runtime.Rule
             this._metadataRuleInfo = metadataRuleInfo;
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 获取数据库查询中的唯一性判断
         /// </summary>
         /// <param name="entity"></param>
@@ -50,7 +50,7 @@ namespace VALRELIO.Runtime.Rule
             } 
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 获取数据库查询中的唯一性判断
         /// </summary>
         /// <param name="value"></param>
@@ -62,7 +62,7 @@ namespace VALRELIO.Runtime.Rule
             return " And " + columnName + " = " + value.ToString();
         }
 
-        /**//// <summary>
+        /// <summary>
         /// 获取实体属性的对应的数据库查询条件.
         /// </summary>
         /// <param name="entity"></param>
