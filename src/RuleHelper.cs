@@ -36,8 +36,8 @@ namespace VALRELIO.Runtime.Rule
             ValidationMessage message = new ValidationMessage();
             ResourceContext resouceContext = new ResourceContext();
             resouceContext.Culture = GetCurrentRequestCulture();
-            resouceContext.Assembly = "VALRELIO.Runtime.Rule";
-            resouceContext.ResouceName = "Validation";
+            resouceContext.Assembly = RuleConst.ASSEMBLYNAME;
+            resouceContext.ResouceName = RuleConst.RESOUCENAME;
             resouceContext.ResouceId = resouceId;
             resouceContext.Args = args;
             string value = VALRELIO.Runtime.Resources.ResourceBundleManager.GetString(resouceContext);
@@ -539,7 +539,7 @@ namespace VALRELIO.Runtime.Rule
         /// <returns></returns>
         public static string GetResourceValue(string resouceID)
         {
-            ResourceContext resouceContext = new ResourceContext() { Assembly = "VALRELIO.Runtime.Rule", Culture = GetCurrentRequestCulture(), ResouceId = resouceID, ResouceName = "Validation" };
+            ResourceContext resouceContext = new ResourceContext() { Assembly = RuleConst.ASSEMBLYNAME, Culture = GetCurrentRequestCulture(), ResouceId = resouceID, ResouceName = RuleConst.RESOUCENAME };
 
             return VALRELIO.Runtime.Resources.ResourceBundleManager.GetString(resouceContext);
         }
@@ -560,7 +560,7 @@ namespace VALRELIO.Runtime.Rule
                 {
                     // The "or" word is only needed for negated two-sided text, which reads as two
                     // separate conditions.
-                    orStr = GetResourceValue("OR_RELATION");
+                    orStr = GetResourceValue(RuleConst.ORRELATION);
                 }
                 //两边都有边界信息.XXX大于等于3小于5
                 if (upperBound == BoundType.Close)

@@ -30,10 +30,10 @@ namespace VALRELIO.Runtime.Rule
                 bool isValid = RuleHelper.NumberCompareValue(context, length, this.Upper, this.UpperBound, this.Lower, this.LowerBound, this.IsNegated);
                 if (!isValid)
                 {
-                    RuleHelper.SetValidationResult(validationResult, this.Prompt, context.EventName, this.RuleName, this.PropertyName, "STRING_LENGTH", () =>
+                    RuleHelper.SetValidationResult(validationResult, this.Prompt, context.EventName, this.RuleName, this.PropertyName, RuleConst.STRINGLENGTH, () =>
                         {
                             string propertyAliasName = RuleHelper.GetPropertyAliasName(entityObject, PropertyName);
-                            string lengthStr = RuleHelper.GetResourceValue("LENGTH_NAME");
+                            string lengthStr = RuleHelper.GetResourceValue(RuleConst.LENGTHNAME);
                             // The range text describes the length, not the property value, so the
                             // length label replaces the property name in it.
                             string message = RuleHelper.FormatValidMessage(IsNegated, lengthStr, UpperBound, Upper, LowerBound, Lower);

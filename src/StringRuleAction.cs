@@ -70,7 +70,7 @@ namespace VALRELIO.Runtime.Rule
 
                 if (!isValid)
                 {
-                    RuleHelper.SetValidationResult(validationResult, this.Prompt, context.EventName, this.RuleName, this.PropertyName, "STRING", () =>
+                    RuleHelper.SetValidationResult(validationResult, this.Prompt, context.EventName, this.RuleName, this.PropertyName, RuleConst.STRING, () =>
                         {
                             object[] args = { RuleHelper.GetPropertyAliasName(entityObject, PropertyName) };
                             return args;

@@ -145,7 +145,7 @@ namespace VALRELIO.Runtime.Rule
             bool isValid = DataAccessHelper.CheckUnique(entity.GetTypeName(), GetCondtions(entity, properties));
             if (!isValid)
             {
-                RuleHelper.SetValidationResult(validationResult, RuleHelper.ConvertoValidationMessage(this._metadataRuleInfo.Prompt), context.EventName, this._metadataRuleInfo.Name, this._metadataRuleInfo.PropertyName, "UNIQUE", () =>
+                RuleHelper.SetValidationResult(validationResult, RuleHelper.ConvertoValidationMessage(this._metadataRuleInfo.Prompt), context.EventName, this._metadataRuleInfo.Name, this._metadataRuleInfo.PropertyName, RuleConst.UNIQUE, () =>
                     {
                         object[] args = { RuleHelper.GetPropertyAliasName(entity, propertyName) };
                         return args;
