@@ -49,7 +49,7 @@ namespace VALRELIO.Runtime.Rule
                         aggregationPropertyName = RuleHelper.FormatArrayItem(aggregationPropertyName);
                         var entityProp = childEntityInfo.Properties[aggregationPropertyName];
 
-                        Type propertyType = entityProp.DataType.BasicRuntimeType; ;
+                        Type propertyType = entityProp.DataType.BasicRuntimeType;
 
                         object result = GetValue(propertyType, childrenEntity, aggregationType, aggregationPropertyName);
 
@@ -136,8 +136,6 @@ namespace VALRELIO.Runtime.Rule
         {
             object total = null;
 
-            object temp = null;
-
             bool isFirst = true;
             foreach (var item in childrenEntity)
             {
@@ -150,8 +148,7 @@ namespace VALRELIO.Runtime.Rule
                     }
                     else
                     {
-                        temp = item[childrenEntityPropertyName];
-                        total = Sum(total, temp);
+                        total = Sum(total, item[childrenEntityPropertyName]);
                     }
                 }
             }

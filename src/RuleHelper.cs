@@ -504,12 +504,11 @@ namespace VALRELIO.Runtime.Rule
         /// <param name="listPropertyName"></param>
         public static void FormatArray(List<string> listPropertyName)
         {
-            int index = 0;
             for (int i = 0; i < listPropertyName.Count; i++)
             {
                 // Everything from the first "@" onward is dropped in place; e.g. "Name@item"
                 // becomes "Name".
-                index = listPropertyName[i].IndexOf("@");
+                int index = listPropertyName[i].IndexOf("@");
                 if (index != -1)
                 {
                     listPropertyName[i] = listPropertyName[i].Substring(0, index);
@@ -523,8 +522,7 @@ namespace VALRELIO.Runtime.Rule
         /// <param name="arrayItem"></param>
         public static string FormatArrayItem(string arrayItem)
         {
-            int index = 0;
-            index = arrayItem.IndexOf("@");
+            int index = arrayItem.IndexOf("@");
             if (index != -1)
             {
                 arrayItem = arrayItem.Substring(0, index);

@@ -37,8 +37,7 @@ namespace VALRELIO.Runtime.Rule
                             // The range text describes the length, not the property value, so the
                             // length label replaces the property name in it.
                             string message = RuleHelper.FormatValidMessage(IsNegated, lengthStr, UpperBound, Upper, LowerBound, Lower);
-                            object[] args = { propertyAliasName, message };
-                            return args;
+                            return new object[] { propertyAliasName, message };
                         });
                 }
             }

@@ -72,8 +72,7 @@ namespace VALRELIO.Runtime.Rule
                 {
                     RuleHelper.SetValidationResult(validationResult, this.Prompt, context.EventName, this.RuleName, this.PropertyName, RuleConst.STRING, () =>
                         {
-                            object[] args = { RuleHelper.GetPropertyAliasName(entityObject, PropertyName) };
-                            return args;
+                            return new object[] { RuleHelper.GetPropertyAliasName(entityObject, PropertyName) };
                         });
                 }
             }

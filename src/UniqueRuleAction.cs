@@ -96,7 +96,7 @@ namespace VALRELIO.Runtime.Rule
                         IEntityKey entityKey = childEntity.GetEntityKey();
                         if (entityKey != null && entityKey.Value != null && !string.IsNullOrEmpty(entityKey.Value.ToString()))
                         {
-                            whereStr.Append(GetValue(long.Parse(entityKey.Value.ToString()), (string)lPropertyInfo.ColumnName));
+                            whereStr.Append(GetValue(long.Parse(entityKey.Value.ToString()), lPropertyInfo.ColumnName));
                         }
                     }
                 }
@@ -131,10 +131,9 @@ namespace VALRELIO.Runtime.Rule
             properties.Add(propertyName);
             if (uniqueNames != null && uniqueNames.Count > 0)
             {
-                string[] strs = uniqueNames.ToArray();
-                foreach (string str in strs)
+                foreach (string uniqueName in uniqueNames)
                 {
-                    properties.Add(str);
+                    properties.Add(uniqueName);
                 }
             }
             // Iterator suffixes after "@" are stripped so the names match metadata properties.
@@ -147,8 +146,7 @@ namespace VALRELIO.Runtime.Rule
             {
                 RuleHelper.SetValidationResult(validationResult, RuleHelper.ConvertoValidationMessage(this._metadataRuleInfo.Prompt), context.EventName, this._metadataRuleInfo.Name, this._metadataRuleInfo.PropertyName, RuleConst.UNIQUE, () =>
                     {
-                        object[] args = { RuleHelper.GetPropertyAliasName(entity, propertyName) };
-                        return args;
+                        return new object[] { RuleHelper.GetPropertyAliasName(entity, propertyName) };
                     });
             }
 
