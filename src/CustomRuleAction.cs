@@ -34,11 +34,11 @@ namespace VALRELIO.Runtime.Rule
                 string assemblyName = "";
                 // Everything after the first comma is treated as the assembly name, including any
                 // version or culture parts.
-                int indexOfColon = typeName.IndexOf(",");
-                if (indexOfColon != -1)
+                int indexOfComma = typeName.IndexOf(",");
+                if (indexOfComma != -1)
                 {
-                    classNmae = typeName.Substring(0, indexOfColon);
-                    assemblyName = typeName.Substring(indexOfColon + 1);
+                    classNmae = typeName.Substring(0, indexOfComma);
+                    assemblyName = typeName.Substring(indexOfComma + 1);
 
                 }
 

@@ -26,17 +26,17 @@ namespace VALRELIO.Runtime.Rule
         /// </summary>
         private System.Text.RegularExpressions.RegexOptions ConverToRegexOptions(Metadata.Model.Entity.Rules.RegexOptions regexOptions)
         {
-            string toString = Enum.Format(typeof(Metadata.Model.Entity.Rules.RegexOptions), regexOptions, "G");
+            string flagNames = Enum.Format(typeof(Metadata.Model.Entity.Rules.RegexOptions), regexOptions, "G");
 
             // Enum.Format with "G" lists set flags separated by commas, so they are split and
             // OR-ed back together.
-            string[] split = toString.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] flags = flagNames.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-            System.Text.RegularExpressions.RegexOptions regexOpts = (System.Text.RegularExpressions.RegexOptions)Enum.Parse(typeof(System.Text.RegularExpressions.RegexOptions), split[0].Trim());
+            System.Text.RegularExpressions.RegexOptions regexOpts = (System.Text.RegularExpressions.RegexOptions)Enum.Parse(typeof(System.Text.RegularExpressions.RegexOptions), flags[0].Trim());
 
-            for (int i = 1; i < split.Length; i++)
+            for (int i = 1; i < flags.Length; i++)
             {
-                regexOpts |= (System.Text.RegularExpressions.RegexOptions)Enum.Parse(typeof(System.Text.RegularExpressions.RegexOptions), split[i].Trim());
+                regexOpts |= (System.Text.RegularExpressions.RegexOptions)Enum.Parse(typeof(System.Text.RegularExpressions.RegexOptions), flags[i].Trim());
             }
 
             return regexOpts;

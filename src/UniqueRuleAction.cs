@@ -35,7 +35,7 @@ namespace VALRELIO.Runtime.Rule
         /// <param name="propertyName"></param>
         /// <param name="columnName"></param>
         /// <returns></returns>
-        private string GetValue(IEntity entity, Type dateType, string propertyName, string columnName)
+        private string GetCondition(IEntity entity, Type dateType, string propertyName, string columnName)
         {
             // A null value is matched with "is null", since "= null" would never match in SQL.
             if (entity.IsNull(propertyName))
@@ -56,7 +56,7 @@ namespace VALRELIO.Runtime.Rule
         /// <param name="value"></param>
         /// <param name="columnName"></param>
         /// <returns></returns>
-        private string GetValue(long value, string columnName)
+        private string GetCondition(long value, string columnName)
         {
             // Link values are numeric keys, so they are written directly without quoting.
             return " And " + columnName + " = " + value.ToString();
@@ -83,7 +83,7 @@ namespace VALRELIO.Runtime.Rule
                 if (propertyInfo is IPersistentPropertyInfo)
                 {
                     IPersistentPropertyInfo pPropertyInfo = (IPersistentPropertyInfo)propertyInfo;
-                    whereStr.Append(GetValue(entity, dataType, propertyName, pPropertyInfo.ColumnName));
+                    whereStr.Append(GetCondition(entity, dataType, propertyName, pPropertyInfo.ColumnName));
                 }
                 else if (propertyInfo is ILinkPropertyInfo)
                 {
@@ -96,23 +96,23 @@ namespace VALRELIO.Runtime.Rule
                         IEntityKey entityKey = childEntity.GetEntityKey();
                         if (entityKey != null && entityKey.Value != null && !string.IsNullOrEmpty(entityKey.Value.ToString()))
                         {
-                            whereStr.Append(GetValue(long.Parse(entityKey.Value.ToString()), lPropertyInfo.ColumnName));
+                            whereStr.Append(GetCondition(long.Parse(entityKey.Value.ToString()), lPropertyInfo.ColumnName));
                         }
                     }
                 }
             }
             long entityID = 0;
-            IEntityKey entityKey1 = entity.GetEntityKey();
-            if (entityKey1.Value != null)
+            IEntityKey ownEntityKey = entity.GetEntityKey();
+            if (ownEntityKey.Value != null)
             {
-                entityID = long.Parse(entityKey1.Value.ToString());
+                entityID = long.Parse(ownEntityKey.Value.ToString());
             }
             // A saved entity excludes its own row, so re-saving an unchanged record does not count
             // as a duplicate.
             if (entityID > 0)
             {
-                IPersistentPropertyInfo persistentEntity = (IPersistentPropertyInfo)pInfo[pInfo.EntityKey.PropertyName];
-                whereStr.Append(" And " + persistentEntity.ColumnName + " <> " + entityID.ToString());
+                IPersistentPropertyInfo keyPropertyInfo = (IPersistentPropertyInfo)pInfo[pInfo.EntityKey.PropertyName];
+                whereStr.Append(" And " + keyPropertyInfo.ColumnName + " <> " + entityID.ToString());
             }
             return whereStr.ToString();
         }
